@@ -45,7 +45,8 @@ namespace UnityEngine
         public static string GetString(string key) => Values.TryGetValue(key, out var v) ? v : "";
         public static void SetString(string key, string value) => Values[key] = value;
         public static void DeleteAll() => Values.Clear();
-        public static void Save() => File.WriteAllText(FileName, JsonSerializer.Serialize(Values));
+        public static void Save() => File.WriteAllText(FileName, JsonSerializer.Serialize(Values,
+            new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
     }
 
     /// <summary>Public fields, enums as numbers.</summary>
