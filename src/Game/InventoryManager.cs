@@ -193,12 +193,11 @@ namespace Game
             if (cost > currency)
                 return false;
 
-            // Unlock writes to disk immediately, but the currency drop below is saved only with
-            // the next full save.
-            w.Unlock();
-            
             var diff = currency - cost;
             PersistentDataManager.SetCurrency(diff);
+            // Unlock writes to disk immediately, so the currency is lowered first and saved with it.
+            w.Unlock();
+            
             // Adding 0 fires the currency event with the same old and new amount, after the
             // deduction.
             AddCurrency(0);

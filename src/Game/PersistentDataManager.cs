@@ -118,11 +118,7 @@ namespace Game
 
         public static void SetWeaponUpgradeLevel(InventoryManager.WeaponType type, int level)
         {
-            // Upgrades for locked weapons are not stored; the pistol is not in the list until
-            // unlocked through here, so its upgrades are dropped.
-            if (!IsWeaponUnlocked(type))
-                return;
-            
+            // Stored for any weapon, the pistol included; callers refuse upgrades of locked ones.
             var l = Data.weaponUpgradeLevels.Find(w => w.type.Equals(type));
             if (l == null)
             {
