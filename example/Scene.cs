@@ -196,6 +196,7 @@ public static class Scene
             enemies.explodingEnemyPrefab = exploder.GetComponent<ExplodingEnemyBehaviour>();
             enemies.turretEnemyPrefab = turretBehaviour;
             enemies.startPosition = new Vector3(0, 0, 20);
+            enemies.difficulty = 1 + 2 * i;
             levelManager.gameLevelSpawnerPrefabs.Add(new LevelManager.GameLevelSpawnerPrefabs
                 { level = (GameManager.GameLevel)i, levelSpawnerPrefab = spawner });
         }
