@@ -171,8 +171,9 @@ public static class Scene
         segment.GetComponent<LevelSegment>().segmentLength = 10;
         Child(segment, "Trap", typeof(Renderer), typeof(TrapMechanic)).At(-3, 0, 5).Box(new Vector3(0, 0.5f, 0), Vector3.one);
         Child(segment, "Crate", typeof(Renderer), typeof(Damageable)).At(3, 0, 2).Box(new Vector3(0, 0.5f, 0), Vector3.one);
+        // Lying on the floor, below the shots.
         Child(segment, "Powerup", typeof(Renderer), typeof(BoxCollider), typeof(PowerupPickup)).At(3, 0, 7)
-            .Box(new Vector3(0, 0.5f, 0), Vector3.one * 0.6f);
+            .Box(new Vector3(0, 0.15f, 0), new Vector3(0.6f, 0.3f, 0.6f));
         var finish = Child(Prefabs, "FinishLine", typeof(Renderer), typeof(BoxCollider), typeof(LevelFinishTrigger))
             .Box(new Vector3(3.5f, 1, 0), new Vector3(8, 2, 1), true);
         var walker = Enemy("DefaultEnemy", typeof(DefaultEnemyBehaviour), 10);
