@@ -137,7 +137,9 @@ namespace UnityEngine
             }
         }
 
-        internal static T Instantiate<T>(T original, Transform parent, (Vector3, Quaternion)? at) where T : Object
+        /// <summary>A copy of the whole hierarchy; it keeps the original's local place unless told otherwise.</summary>
+        internal static T Instantiate<T>(T original, Transform parent, bool worldPositionStays, (Vector3, Quaternion)? at)
+            where T : Object
         {
             var source = original as GameObject ?? ((Component)(object)original).gameObject;
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
@@ -146,7 +148,7 @@ namespace UnityEngine
                 CopyFields(from, to, from.GetType(), map);
             copy.name = source.name + "(Clone)";
             copy.activeSelfValue = false;
-            copy.transform.SetParent(parent, false);
+            copy.transform.SetParent(parent, worldPositionStays);
             if (at is var (position, rotation))
             {
                 copy.transform.position = position;

@@ -23,13 +23,13 @@ namespace UnityEngine
         public override bool Equals(object o) => base.Equals(o);
         public override int GetHashCode() => base.GetHashCode();
 
-        public static T Instantiate<T>(T original) where T : Object => Engine.Instantiate(original, null, null);
+        public static T Instantiate<T>(T original) where T : Object => Engine.Instantiate(original, null, false, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object =>
-            Engine.Instantiate(original, parent, null);
+            Engine.Instantiate(original, parent, false, null);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
-            Engine.Instantiate(original, parent, null);
+            Engine.Instantiate(original, parent, worldPositionStays, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            Engine.Instantiate(original, null, (position, rotation));
+            Engine.Instantiate(original, null, false, (position, rotation));
 
         /// <summary>Takes effect at the end of the frame.</summary>
         public static void Destroy(Object obj) => Engine.Destroy(obj);
