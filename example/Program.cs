@@ -94,6 +94,11 @@ public static class Program
         foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>())
         {
             var go = t.gameObject;
+            var drawn = go.GetComponent<Graphic>() || go.GetComponent<Button>() || go.GetComponent<Slider>() ||
+                        go.GetComponent<Toggle>() || go.GetComponent<Renderer>() ||
+                        go.GetComponent<MainCameraController>() || go.GetComponent<AudioSource>();
+            if (!drawn)
+                continue;
             var parts = new System.Collections.Generic.List<string> { go.Path };
             if (go.GetComponent<TMP_Text>() is { } text)
                 parts.Add("\"" + text.text + "\"");
@@ -106,11 +111,6 @@ public static class Program
             foreach (var source in go.GetComponents<AudioSource>())
                 parts.Add($"sound \"{(source.clip ?? source.lastOneShot)?.name}\" volume {source.volume:F1}" +
                           (source.isPlaying ? " playing" : source.isPaused ? " paused" : ""));
-            var drawn = go.GetComponent<Graphic>() || go.GetComponent<Button>() || go.GetComponent<Slider>() ||
-                        go.GetComponent<Toggle>() || go.GetComponent<Renderer>() ||
-                        go.GetComponent<MainCameraController>() || go.GetComponent<AudioSource>();
-            if (!drawn)
-                continue;
             if (go.Path != "Canvas" && !go.Path.StartsWith("Canvas/"))
                 parts.Add(t.position.ToString());
             Console.WriteLine(string.Join(" ", parts));
