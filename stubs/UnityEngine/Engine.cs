@@ -308,8 +308,12 @@ namespace UnityEngine
             return true;
         }
 
-        static IEnumerable<MonoBehaviour> Running() =>
-            behaviours.ToList().Where(b => b.started && !b.destroyed && b.isActiveAndEnabled);
+        /// <summary>Sends a message to each started behaviour still active and enabled when reached.</summary>
+        static void SendAll(string message)
+        {
+            foreach (var mb in behaviours.ToList().Where(b => b.started && !b.destroyed && b.isActiveAndEnabled))
+                Send(mb, message);
+        }
 
         internal static void RunFrame()
         {
@@ -334,16 +338,12 @@ namespace UnityEngine
             while (_fixedAcc >= Time.fixedDeltaTime - 1e-7)
             {
                 _fixedAcc -= Time.fixedDeltaTime;
-                foreach (var mb in Running())
-                    if (mb.isActiveAndEnabled)
-                        Send(mb, "FixedUpdate");
+                SendAll("FixedUpdate");
                 Physics.Step(Time.fixedDeltaTime);
             }
 
             Time.deltaTime = dt;
-            foreach (var mb in Running())
-                if (mb.isActiveAndEnabled)
-                    Send(mb, "Update");
+            SendAll("Update");
 
             foreach (var inv in invokes.Where(i => i.time <= Time.timeAsDouble + 1e-9).ToList())
             {
@@ -357,9 +357,7 @@ namespace UnityEngine
                     c.stopped = !Step(c);
             coroutines.RemoveAll(c => c.stopped);
 
-            foreach (var mb in Running())
-                if (mb.isActiveAndEnabled)
-                    Send(mb, "LateUpdate");
+            SendAll("LateUpdate");
 
             while (toDestroy.Count > 0)
             {
