@@ -204,14 +204,13 @@ public class AudioManager : MonoBehaviour
 
     public static void PlayBlood1(float volume)
     {
-        // The source volume is already the sound setting, and PlayOneShot scales by it again, so
-        // the setting acts twice on this clip.
-        _generalAudioSource.PlayOneShot(_blood1, _generalAudioSource.volume * volume);
+        // The source volume is already the sound setting, and PlayOneShot scales by it.
+        _generalAudioSource.PlayOneShot(_blood1, volume);
     }
 
     public static void PlayBlood2(float volume)
     {
-        _generalAudioSource.PlayOneShot(_blood2, _generalAudioSource.volume * volume);
+        _generalAudioSource.PlayOneShot(_blood2, volume);
     }
 
     public static void PlayCurrencyDrop(float pitch)
@@ -223,6 +222,6 @@ public class AudioManager : MonoBehaviour
 
     public static void PlayExplosion(float volume)
     {
-        _generalAudioSource.PlayOneShot(_explosion, _generalAudioSource.volume * volume);
+        _generalAudioSource.PlayOneShot(_explosion, volume);
     }
 }

@@ -11,6 +11,11 @@ public class CameraManager : MonoBehaviour
         GameManager.OnGameStateChanged += GameStateChanged;
     }
 
+    private void OnDisable()
+    {
+        GameManager.OnGameStateChanged -= GameStateChanged;
+    }
+
     /// <summary>
     /// In level select the camera lock is (false, true, true), in play it is (true, true, false);
     /// finish and death stop following.

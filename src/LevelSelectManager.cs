@@ -29,6 +29,11 @@ public class LevelSelectManager : MonoBehaviour
         GameManager.OnGameStateChanged += GameStateChanged;
     }
 
+    private void OnDisable()
+    {
+        GameManager.OnGameStateChanged -= GameStateChanged;
+    }
+
     private void GameStateChanged(GameManager.GameState state)
     {
         switch (state)

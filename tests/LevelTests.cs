@@ -128,6 +128,16 @@ public class LevelTests
         Assert.True(All(chain.Screens[blast], "Level2(Clone)/DefaultEnemy_deathDecal(Clone)").Count(l => Dist(Pos(l), at) < 2.5f) >
                     All(chain.Screens[blast - 1], "Level2(Clone)/DefaultEnemy_deathDecal(Clone)").Count(l => Dist(Pos(l), at) < 2.5f));
         Assert.DoesNotContain("DeadLevel", chain.States);
+
+        // An exploder waits until the runner comes within 16, also when it comes back from the pool.
+        var sniper = Play(Enter(3) + Repeat(Watch, 60), "{\"unlockedLevels\":2,\"unlockedWeapons\":[4],\"equippedWeapon\":4}");
+        for (var i = 1; i < sniper.Screens.Count; i++)
+        {
+            var runner = Pos(Line(sniper.Screens[i], "Player(Clone)"))[2];
+            foreach (var e in All(sniper.Screens[i], "Level3(Clone)/ExplodingEnemy(Clone)/Mesh").Select(Pos).Where(e => e[2] - runner > 16.5f))
+                Assert.DoesNotContain(All(sniper.Screens[i - 1], "Level3(Clone)/ExplodingEnemy(Clone)/Mesh").Select(Pos),
+                    b => b[0] == e[0] && e[2] < b[2] - 0.05f && e[2] > b[2] - 1);
+        }
     }
 
     [Fact]
@@ -138,6 +148,8 @@ public class LevelTests
         var dead = s.Screens.FindIndex(sc => Line(sc, "PlayerDeathDecal(Clone)") != null);
         var after = s.Screens[dead + 1];
         Assert.True(Dist(Pos(Line(after, "PlayerDeathDecal(Clone)")), Pos(Line(after, "Level1(Clone)/ExplodingEnemy_explosionDecal(Clone)"))) < 1.5f);
+        // The blast does not set itself off a second time.
+        Assert.Single(All(after, "Level1(Clone)/ExplodingEnemy_explosionDecal(Clone)"));
         Assert.Equal(Text(s.Screens[dead - 1], "Canvas/CurrencyView/CurrencyText"), Text(s.Screen, "Canvas/CurrencyView/CurrencyText"));
     }
 

@@ -6,6 +6,7 @@ using Xunit;
 using LevelPart = Level.Level;
 
 /// <summary>Job 19: parts for other scenes, placed on the stand-in since the example has no use for them.</summary>
+[Collection("StandIn")]
 public class ScenePartsTests
 {
     static GameObject Body(string name, float x, float z, params System.Type[] components)

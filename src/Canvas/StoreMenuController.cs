@@ -46,11 +46,13 @@ namespace Canvas
                 go.OnClick += SelectWeapon;
                 _weaponButtons.Add(go);
             }
+            UpdateButtonsSelected();
         }
 
         /// <summary>
         /// On the first enable this runs before Start, so the button list is still empty. In that
-        /// case WeaponButton.SetWeaponType marks the equipped button itself.
+        /// case WeaponButton.SetWeaponType marks the equipped button itself and Start the selected
+        /// one.
         /// </summary>
         private void OnEnable()
         {
@@ -124,11 +126,8 @@ namespace Canvas
                     var unlockWeapon = InventoryManager.TryUnlockWeapon(_selectedWeapon.GetWeaponType());
                     if (unlockWeapon)
                     {
-                        if (OnWeaponUnlocked != null)
-                        {
-                            OnWeaponUnlocked.Invoke(_selectedWeapon.GetWeaponType());
-                            _weaponButtons.Find(button => button.GetWeaponType().Equals(_selectedWeapon.GetWeaponType())).SetLocked(false);
-                        }
+                        OnWeaponUnlocked?.Invoke(_selectedWeapon.GetWeaponType());
+                        _weaponButtons.Find(button => button.GetWeaponType().Equals(_selectedWeapon.GetWeaponType())).SetLocked(false);
                     }
                     else
                     {

@@ -14,9 +14,10 @@ namespace Enemy
         private EnemyAnimatorController _enemyAnimator;
         private EnemyMeshController _enemyMesh;
         /// <summary>
-        /// One static buffer shared by every exploding enemy; the blast sees at most 16 colliders.
+        /// One buffer per exploding enemy, so a blast that sets off another keeps its own list; the
+        /// blast sees at most 16 colliders.
         /// </summary>
-        private static Collider[] _colliderBuffer;
+        private Collider[] _colliderBuffer;
 
         private Transform _target;
         private bool _pulled;
@@ -42,6 +43,7 @@ namespace Enemy
             // The fuse starts full, meaning not lit; ReadyToExplode sets it to zero to start the
             // 0.5 s count.
             _explodeAcc = _fuseLength;
+            _pulled = false;
             _bloodEnabled = Game.PersistentDataManager.GetSetting("BloodEnabled") > 0.5f;
             _enemyController.OnDeath += Explode;
             _enemyController.OnDamage += ProjectDamageDecal;
@@ -78,7 +80,7 @@ namespace Enemy
             for (var i = 0; i < count; i++)
             {
                 var enemyController = _colliderBuffer[i].GetComponent<EnemyController>();
-                if (enemyController)
+                if (enemyController && enemyController != _enemyController)
                 {
                     // 50 damage is far above the default 1.5 health, so nearby enemies usually die
                     // and can set off chain explosions.

@@ -39,6 +39,7 @@ namespace Enemy
 
         private void OnEnable()
         {
+            _pulled = false;
             _bloodEnabled = Game.PersistentDataManager.GetSetting("BloodEnabled") > 0.5f;
             _enemyController.OnDeath += ProjectDeathDecal;
             _enemyController.OnDamage += ProjectDamageDecal;

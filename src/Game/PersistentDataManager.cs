@@ -65,7 +65,7 @@ namespace Game
             }
         }
 
-        private static readonly PersistentData Data;
+        private static PersistentData Data;
 
         static PersistentDataManager()
         {
@@ -156,9 +156,10 @@ namespace Game
 
         public static void DeletePersistentData()
         {
-            // Clears every PlayerPrefs key but not the data already loaded in memory, so the next
-            // save writes it back.
+            // Clears every PlayerPrefs key and the data loaded in memory, so the next save writes
+            // fresh defaults.
             PlayerPrefs.DeleteAll();
+            Data = new PersistentData();
         }
 
         public static void SetSetting(string setting, float value)

@@ -29,6 +29,12 @@ namespace Level
             GameManager.OnGameLevelChanged += GameLevelUpdated;
         }
 
+        private void OnDisable()
+        {
+            GameManager.OnGameStateChanged -= GameStateUpdated;
+            GameManager.OnGameLevelChanged -= GameLevelUpdated;
+        }
+
         /// <summary>
         /// MainMenu and LevelSelect tear down the running level; InitLevel rebuilds it from the
         /// spawner chosen in GameLevelUpdated.

@@ -26,6 +26,7 @@ namespace Player
         [SerializeField] private ParticleSystem _trailParticleSystem;
 
         private bool _collided;
+        private bool _fading;
         
         private void Awake()
         {
@@ -47,11 +48,11 @@ namespace Player
                 return;
             }
 
-            // Starts a new FadeOut on every physics step while beyond range until it disables the
-            // object.
-            if ((transform.position - _startPosition).magnitude > _range)
+            // Starts one FadeOut once beyond range, which disables the object.
+            if (!_fading && (transform.position - _startPosition).magnitude > _range)
             {
                 // Keeps moving while fading; only a hit stops it.
+                _fading = true;
                 StartCoroutine(FadeOut());
             }
 
@@ -101,9 +102,10 @@ namespace Player
         
         private IEnumerator FadeOut()
         {
-            // About ten frames from full size down to 0.1 before disabling.
+            // About ten frames from full size down to 0.1 before disabling; a hit takes over.
             for (var t = 1.0f; t > 0.0f; t -= 0.1f)
             {
+                if (_collided) yield break;
                 transform.localScale = _startScale * t;
                 yield return null;
             }
@@ -184,6 +186,7 @@ namespace Player
             _collider.enabled = true;
             _trailParticleSystem.gameObject.SetActive(true);
             _collided = false;
+            _fading = false;
             _rb.velocity = Vector3.zero;
         }
     }

@@ -27,6 +27,7 @@ namespace Player
         [SerializeField] private ParticleSystem _trailParticleSystem;
 
         private bool _collided;
+        private bool _fading;
         
         private void Awake()
         {
@@ -46,8 +47,9 @@ namespace Player
                 return;
             }
 
-            if ((transform.position - _startPosition).magnitude > _range)
+            if (!_fading && (transform.position - _startPosition).magnitude > _range)
             {
+                _fading = true;
                 StartCoroutine(FadeOut());
             }
 
@@ -67,8 +69,8 @@ namespace Player
 
         public void SetDamage(float damage)
         {
-            // Scale multiplies by damage each call, while Initialize and FadeOut use the unscaled
-            // start scale.
+            // Scale multiplies by damage each call; Initialize resets the unscaled start scale and
+            // FadeOut shrinks from the scaled one.
             transform.localScale *= damage;
             var trailsmain = _trailParticleSystem.main;
             // Damage 10 gives a trail size multiplier of 1.
@@ -106,9 +108,11 @@ namespace Player
         
         private IEnumerator FadeOut()
         {
+            var scale = transform.localScale;
             for (var t = 1.0f; t > 0.0f; t -= 0.1f)
             {
-                transform.localScale = _startScale * t;
+                if (_collided) yield break;
+                transform.localScale = scale * t;
                 yield return null;
             }
             gameObject.SetActive(false);
@@ -181,6 +185,7 @@ namespace Player
             _collider.enabled = true;
             _trailParticleSystem.gameObject.SetActive(true);
             _collided = false;
+            _fading = false;
             _rb.velocity = Vector3.zero;
         }
     }

@@ -56,17 +56,19 @@ namespace Player
 
         private void FixedUpdate()
         {
+            // The lane easing below moves from the same target, since a second MovePosition in
+            // one step replaces the first.
+            var pos = _rb.position + _nextFrameRelativeMovement;
             if (!_nextFrameRelativeMovement.Equals(Vector3.zero))
             {
                 // Forward steps gathered by MovePlayer are applied once here and cleared, so calls
                 // between physics steps add up.
-                _rb.MovePosition(_rb.position + _nextFrameRelativeMovement);
+                _rb.MovePosition(pos);
                 _nextFrameRelativeMovement = Vector3.zero;
             }
 
             if (!Mathf.Approximately(_rb.transform.position.x, _horizontalMovement))
             {
-                var pos = _rb.position;
                 // Eases about a tenth of the remaining gap per step at 60 Hz; it never quite
                 // arrives, so Approximately ends the easing only once float error runs out.
                 pos.x = Mathf.Lerp(pos.x, _horizontalMovement, Time.deltaTime * 10.0f);

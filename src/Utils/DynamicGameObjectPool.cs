@@ -37,7 +37,7 @@ namespace Utils
         {
             foreach (var obj in _gameObjectPool)
             {
-                if (!obj.activeSelf)
+                if (obj && !obj.activeSelf)
                 {
                     obj.SetActive(true);
                     return obj;
@@ -51,8 +51,8 @@ namespace Utils
         }
 
         /// <summary>
-        /// Destroyed entries stay in the list, hence the Unity null checks here and in
-        /// DestroyAllGameObjects.
+        /// Destroyed entries stay in the list, hence the Unity null checks here, in GetGameObject
+        /// and in DestroyAllGameObjects.
         /// </summary>
         public void DisableAllGameObjects()
         {

@@ -7,17 +7,14 @@ namespace Utils
         public PointPopText textPrefab;
     
         /// <summary>
-        /// Static so every manager shares one pool; only the first Awake creates it, using that
-        /// manager's prefab.
+        /// Static so PopText needs no reference; each Awake builds it anew with that manager's
+        /// prefab, so a reloaded scene does not pop the old scene's destroyed texts.
         /// </summary>
         private static DynamicGameObjectPool _textPool;
 
         private void Awake()
         {
-            if (_textPool == null)
-            {
-                _textPool = new DynamicGameObjectPool(10, textPrefab.gameObject);
-            }
+            _textPool = new DynamicGameObjectPool(10, textPrefab.gameObject);
         }
 
         /// <summary>
