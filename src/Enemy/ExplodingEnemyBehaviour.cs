@@ -43,7 +43,6 @@ namespace Enemy
             // The fuse starts full, meaning not lit; ReadyToExplode sets it to zero to start the
             // 0.5 s count.
             _explodeAcc = _fuseLength;
-            _pulled = false;
             _bloodEnabled = Game.PersistentDataManager.GetSetting("BloodEnabled") > 0.5f;
             _enemyController.OnDeath += Explode;
             _enemyController.OnDamage += ProjectDamageDecal;
@@ -55,6 +54,8 @@ namespace Enemy
             _enemyController.OnDeath -= Explode;
             _enemyController.OnDamage -= ProjectDamageDecal;
             SettingsController.OnBloodEnabledChanged -= BloodEnabledChanged;
+            // Cleared so a reused, re-enabled enemy waits for the player again.
+            _pulled = false;
         }
 
         private void BloodEnabledChanged(bool value)

@@ -39,7 +39,6 @@ namespace Enemy
 
         private void OnEnable()
         {
-            _pulled = false;
             _bloodEnabled = Game.PersistentDataManager.GetSetting("BloodEnabled") > 0.5f;
             _enemyController.OnDeath += ProjectDeathDecal;
             _enemyController.OnDamage += ProjectDamageDecal;
@@ -51,6 +50,8 @@ namespace Enemy
             _enemyController.OnDeath -= ProjectDeathDecal;
             _enemyController.OnDamage -= ProjectDamageDecal;
             SettingsController.OnBloodEnabledChanged -= BloodEnabledChanged;
+            // Cleared so a reused, re-enabled turret waits for the player again.
+            _pulled = false;
         }
 
         private void BloodEnabledChanged(bool value)
