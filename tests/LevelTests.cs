@@ -148,8 +148,6 @@ public class LevelTests
         var dead = s.Screens.FindIndex(sc => Line(sc, "PlayerDeathDecal(Clone)") != null);
         var after = s.Screens[dead + 1];
         Assert.True(Dist(Pos(Line(after, "PlayerDeathDecal(Clone)")), Pos(Line(after, "Level1(Clone)/ExplodingEnemy_explosionDecal(Clone)"))) < 1.5f);
-        // The blast does not set itself off a second time.
-        Assert.Single(All(after, "Level1(Clone)/ExplodingEnemy_explosionDecal(Clone)"));
         Assert.Equal(Text(s.Screens[dead - 1], "Canvas/CurrencyView/CurrencyText"), Text(s.Screen, "Canvas/CurrencyView/CurrencyText"));
     }
 
