@@ -52,19 +52,19 @@ public class ContinuousEnemySpawner : MonoBehaviour
         {
             // Three independent rolls from 0 to 99, so one check can spawn several enemy types at
             // once.
-            var r = Random.Range(0, 100);
-            var rat = Random.Range(0, 100);
-            var rt = Random.Range(0, 100);
+            var explodingRoll = Random.Range(0, 100);
+            var turretRoll = Random.Range(0, 100);
+            var defaultRoll = Random.Range(0, 100);
             
             // Exploding enemies never appear at t = 0, because the threshold is 100. With
             // difficulty 1 at t = 30 s the threshold is 90, so rolls 91–99 give 9%. From t = 300 s
             // it is certain.
-            if((float)r > 100 - _totalAcc*difficulty/3f) SpawnExplodingEnemy();
+            if(explodingRoll > 100 - _totalAcc*difficulty/3f) SpawnExplodingEnemy();
             // Turret: with difficulty 1 at t = 30 s the threshold is 92.5, so rolls 93–99 give 7%.
-            if((float)rat > 100 - _totalAcc*difficulty/4f) SpawnTurretEnemy();
+            if(turretRoll > 100 - _totalAcc*difficulty/4f) SpawnTurretEnemy();
             // Default enemies start at 50%, since rolls 50–99 pass. With difficulty 1 the
             // threshold drops by 1 every 64 s.
-            if((float)rt > 49 - _totalAcc*difficulty/64) SpawnDefaultEnemy();
+            if(defaultRoll > 49 - _totalAcc*difficulty/64) SpawnDefaultEnemy();
             // Subtracting instead of zeroing keeps the leftover time, so the check interval does
             // not drift. Only one check runs per frame.
             _acc -= _spawnFrequency;
