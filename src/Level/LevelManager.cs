@@ -73,7 +73,7 @@ namespace Level
             // Progress rises 1/length per second and is clamped to 1 once reached, e.g. a 60
             // second level gains about 0.0167 each second.
             if (_progress < 1.0f)
-                _progress += Time.deltaTime * 1.0f / _levelSpawnerInstance.lengthInSeconds;
+                _progress += Time.deltaTime / _levelSpawnerInstance.lengthInSeconds;
             else
                 _progress = 1.0f;
         }

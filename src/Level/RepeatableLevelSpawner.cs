@@ -74,8 +74,8 @@ namespace Level
                 return;
             }
 
-            float it = Time.deltaTime;
-            _totalAcc += it;
+            float deltaTime = Time.deltaTime;
+            _totalAcc += deltaTime;
 
             // Once stopped, no further segments are spawned either, because Update returns early.
             if (_totalAcc >= lengthInSeconds - _spawnersTimeDiff)
@@ -85,7 +85,7 @@ namespace Level
                 SpawnFinishLine();
             }
 
-            _acc += it;
+            _acc += deltaTime;
 
             if (_acc > _spawnInterval)
             {
