@@ -119,22 +119,22 @@ namespace Game
         public static void SetWeaponUpgradeLevel(InventoryManager.WeaponType type, int level)
         {
             // Stored for any weapon, the pistol included; callers refuse upgrades of locked ones.
-            var l = Data.weaponUpgradeLevels.Find(w => w.type.Equals(type));
-            if (l == null)
+            var upgradeLevel = Data.weaponUpgradeLevels.Find(w => w.type.Equals(type));
+            if (upgradeLevel == null)
             {
                 Data.weaponUpgradeLevels.Add(new PersistentData.WeaponUpgradeLevel(type, level));
             }
             else
             {
-                l.level = level;
+                upgradeLevel.level = level;
             }
         }
         
         public static int GetWeaponUpgradeLevel(InventoryManager.WeaponType type)
         {
-            var l = Data.weaponUpgradeLevels.Find(w => w.type.Equals(type));
+            var upgradeLevel = Data.weaponUpgradeLevels.Find(w => w.type.Equals(type));
             // A weapon with no stored entry reads as upgrade level 1.
-            return l == null ? 1 : l.level;
+            return upgradeLevel == null ? 1 : upgradeLevel.level;
         }
 
         public static InventoryManager.WeaponType GetEquippedWeapon()
