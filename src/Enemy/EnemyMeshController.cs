@@ -19,7 +19,7 @@ namespace Enemy
         /// <summary>
         /// Length of the red hit flash in seconds.
         /// </summary>
-        private float _flashSpeed = 0.05f;
+        private float _flashDuration = 0.05f;
 
         private void Awake()
         {
@@ -32,12 +32,12 @@ namespace Enemy
         private void OnEnable()
         {
             Initialize();
-            _enemy.OnDamage += PlayerDamaged;
+            _enemy.OnDamage += EnemyDamaged;
         }
 
         private void OnDisable()
         {
-            _enemy.OnDamage -= PlayerDamaged;
+            _enemy.OnDamage -= EnemyDamaged;
         }
 
         private void Initialize()
@@ -46,7 +46,7 @@ namespace Enemy
             _dead = false;
         }
 
-        private void PlayerDamaged(Vector3 position, float amount)
+        private void EnemyDamaged(Vector3 position, float amount)
         {
             if (_dead)
             {
@@ -68,7 +68,7 @@ namespace Enemy
 
         private void Flash()
         {
-            StartCoroutine(FlashRoutine(_flashSpeed));
+            StartCoroutine(FlashRoutine(_flashDuration));
         }
 
         /// <summary>
