@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public class ProgressViewController : MonoBehaviour
 {
     private Image _progressBar;
-    private float _maxHeight;
+    private float _maxWidth;
     private float _offset;
     private bool _running;
 
@@ -46,13 +46,13 @@ public class ProgressViewController : MonoBehaviour
 
     /// <summary>
     /// This runs on every enable, so the track is re-measured each time. For a 300-wide container
-    /// and a 20-wide bar, _maxHeight is 280, which keeps the marker inside the container.
+    /// and a 20-wide bar, _maxWidth is 280, which keeps the marker inside the container.
     /// </summary>
     private void Initialize()
     {
         _running = true;
         _offset = _progressBar.rectTransform.rect.width;
-        _maxHeight = GetComponent<RectTransform>().rect.width - _offset;
+        _maxWidth = GetComponent<RectTransform>().rect.width - _offset;
     }
 
     private void Update()
@@ -61,8 +61,8 @@ public class ProgressViewController : MonoBehaviour
         var progress = LevelManager.GetLevelProgress();
         var rectTransform = _progressBar.rectTransform;
         var position = rectTransform.anchoredPosition;
-        // With _maxHeight 280, a progress of 0.5 places the marker at x = 140.
-        position.x = progress * _maxHeight;
+        // With _maxWidth 280, a progress of 0.5 places the marker at x = 140.
+        position.x = progress * _maxWidth;
         rectTransform.anchoredPosition = position;
     }
 }
