@@ -66,8 +66,7 @@ public class ParticleManager : MonoBehaviour
         if (_deathExplosionInstance && _bloodEnabled)
         {
             var t = _deathExplosionInstance.transform;
-            var pos = position;
-            t.position = pos;
+            t.position = position;
             
             // Emits 30 particles per unit of scale, e.g. 1.5 gives 45.
             _deathExplosionInstance.Emit((int)(30*scaledAmount));

@@ -123,8 +123,7 @@ namespace Canvas
             {
                 if (!_selectedWeapon.IsUnlocked())
                 {
-                    var unlockWeapon = InventoryManager.TryUnlockWeapon(_selectedWeapon.GetWeaponType());
-                    if (unlockWeapon)
+                    if (InventoryManager.TryUnlockWeapon(_selectedWeapon.GetWeaponType()))
                     {
                         OnWeaponUnlocked?.Invoke(_selectedWeapon.GetWeaponType());
                         _weaponButtons.Find(button => button.GetWeaponType().Equals(_selectedWeapon.GetWeaponType())).SetLocked(false);

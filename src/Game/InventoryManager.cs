@@ -193,8 +193,7 @@ namespace Game
             if (cost > currency)
                 return false;
 
-            var diff = currency - cost;
-            PersistentDataManager.SetCurrency(diff);
+            PersistentDataManager.SetCurrency(currency - cost);
             // Unlock writes to disk immediately, so the currency is lowered first and saved with it.
             w.Unlock();
             
@@ -221,8 +220,7 @@ namespace Game
 
             w.Upgrade();
             
-            var diff = currency - cost;
-            PersistentDataManager.SetCurrency(diff);
+            PersistentDataManager.SetCurrency(currency - cost);
             AddCurrency(0);
             
             return true;
