@@ -72,9 +72,9 @@ namespace Player
             // Scale multiplies by damage each call; Initialize resets the unscaled start scale and
             // FadeOut shrinks from the scaled one.
             transform.localScale *= damage;
-            var trailsmain = _trailParticleSystem.main;
+            var trailMain = _trailParticleSystem.main;
             // Damage 10 gives a trail size multiplier of 1.
-            trailsmain.startSizeMultiplier = damage / 10f;
+            trailMain.startSizeMultiplier = damage / 10f;
             _damage = damage;
         }
 

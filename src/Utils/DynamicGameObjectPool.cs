@@ -23,9 +23,9 @@ namespace Utils
 
             for (var i = 0; i < initSize; i++)
             {
-                var instantiate = Object.Instantiate(_gameObject);
-                _gameObjectPool.Add(instantiate);
-                instantiate.SetActive(false);
+                var instance = Object.Instantiate(_gameObject);
+                _gameObjectPool.Add(instance);
+                instance.SetActive(false);
             }
         }
 
