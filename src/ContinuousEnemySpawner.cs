@@ -15,7 +15,7 @@ public class ContinuousEnemySpawner : MonoBehaviour
     private float _moveSpeed;
     private float _acc;
     private float _totalAcc;
-    private float _spawnFrequency;
+    private float _spawnInterval;
     private DynamicGameObjectPool _defaultEnemyPool;
     private DynamicGameObjectPool _explodingEnemyPool;
     private DynamicGameObjectPool _turretEnemyPool;
@@ -38,7 +38,7 @@ public class ContinuousEnemySpawner : MonoBehaviour
         _moveSpeed = GameManager.GameSpeed;
         // A spawn check happens every 2 / GameSpeed seconds. For example, at speed 4 that is every
         // 0.5 s.
-        _spawnFrequency = 2f / GameManager.GameSpeed;
+        _spawnInterval = 2f / GameManager.GameSpeed;
     }
 
     private void Update()
@@ -48,7 +48,7 @@ public class ContinuousEnemySpawner : MonoBehaviour
         _acc += deltaTime;
         _totalAcc += deltaTime;
         transform.position += Vector3.forward * (_moveSpeed * deltaTime);
-        if (_acc > _spawnFrequency)
+        if (_acc > _spawnInterval)
         {
             // Three independent rolls from 0 to 99, so one check can spawn several enemy types at
             // once.
@@ -67,7 +67,7 @@ public class ContinuousEnemySpawner : MonoBehaviour
             if(defaultRoll > 49 - _totalAcc*difficulty/64) SpawnDefaultEnemy();
             // Subtracting instead of zeroing keeps the leftover time, so the check interval does
             // not drift. Only one check runs per frame.
-            _acc -= _spawnFrequency;
+            _acc -= _spawnInterval;
         }
     }
 
