@@ -154,7 +154,7 @@ namespace Weapon
                         direction += Vector3.left * 0.1f * (2 - i); // Start from left to right in horizontal direction                  
 
                         projectile.SetStartPosition(_muzzle ? _muzzle.position : transform.position);
-                        projectile.SetDamage(_usedDamage / 5);
+                        projectile.SetDamage(_usedDamage / projectiles.Length);
                         projectile.SetSpeed(_projectileSpeed);
                         projectile.SetRange(_usedRange);
                         projectile.SetDirection(direction);
